@@ -29,7 +29,7 @@ namespace NeiliRuanSuoDing_Backend
             }
         }
 
-        public static bool GetBoolSettings(String field)
+        public static bool GetBoolSetting(String field)
         {
             bool result = false;
             // The first loaded mod that defines the field supplies its value.
@@ -166,14 +166,14 @@ namespace NeiliRuanSuoDing_Backend
         {
             public static void Postfix(ref ValueTuple<short, short> __result)
             {
-                if (GetBoolSettings("IsNeiliMultiple"))
+                if (GetBoolSetting("IsNeiliMultiple"))
                 {
-                    int TotalNeli = DomainManager.Taiwu.GetTaiwu().GetNeiliAllocation().GetTotal();
+                    int AllocatedNeili = DomainManager.Taiwu.GetTaiwu().GetNeiliAllocation().GetTotal();
                     int CurrNeli = DomainManager.Taiwu.GetTaiwu().GetCurrNeili();
                     int ConsummateLevel = DomainManager.Taiwu.GetTaiwu().GetConsummateLevel();
                     // Allocated internal energy plus current internal energy is the amount
                     // compared with the standard.
-                    double Multiple = GetMultiple(TotalNeli + CurrNeli, ConsummateLevel);
+                    double Multiple = GetMultiple(AllocatedNeili + CurrNeli, ConsummateLevel);
                     // Caps the scaled gain at short.MaxValue before the cast back to short.
                     if (__result.Item1 * Multiple > 32767)
                     {
