@@ -58,7 +58,7 @@ namespace NeiliRuanSuoDing_Backend
             return 1;
         }
 
-        static Dictionary<int, int> ConsummateLevelAndStandardNeliDictionary = new Dictionary<int, int>()
+        static Dictionary<int, int> ConsummateLevelAndStandardNeiliDictionary = new Dictionary<int, int>()
         {
             {0,224},
             {1,224},
@@ -108,9 +108,9 @@ namespace NeiliRuanSuoDing_Backend
             return multiple;
         }
 
-        public static double GetMultiple(int TotalNeli, int ConsummateLevel)
+        public static double GetMultiple(int TotalNeili, int ConsummateLevel)
         {
-            MultipleState state = GetMultipleState(TotalNeli, ConsummateLevel);
+            MultipleState state = GetMultipleState(TotalNeili, ConsummateLevel);
             // Until OnModSettingUpdate has filled the map, the factor is 1 and the gain stays
             // unchanged.
             if (MultipleStateAndMultipleDictionary.ContainsKey(state))
@@ -125,21 +125,21 @@ namespace NeiliRuanSuoDing_Backend
 
         public static MultipleState GetMultipleState(int TotalNeili, int ConsummateLevel)
         {
-            int StandardNeli = GetStandardNeili(ConsummateLevel);
+            int StandardNeili = GetStandardNeili(ConsummateLevel);
             // Levels come in pairs sharing one standard, so +2 reaches the next band. At level 4
             // that is 2188 and then 4096 (level 6); from level 17 up both are 33572, so Full only
             // covers TotalNeili equal to that value.
-            int NextStandardNeli = GetStandardNeili(ConsummateLevel + 2);
+            int NextStandardNeili = GetStandardNeili(ConsummateLevel + 2);
             // Integer division: at level 2, half of 924 is 462, so 462 or less is Less.
-            if (TotalNeili <= StandardNeli / 2)
+            if (TotalNeili <= StandardNeili / 2)
             {
                 return MultipleState.Less;
             }
-            else if (TotalNeili <= StandardNeli)
+            else if (TotalNeili <= StandardNeili)
             {
                 return MultipleState.Near;
             }
-            else if (TotalNeili <= NextStandardNeli)
+            else if (TotalNeili <= NextStandardNeili)
             {
                 return MultipleState.Full;
             }
@@ -151,9 +151,9 @@ namespace NeiliRuanSuoDing_Backend
 
         public static int GetStandardNeili(int ConsummateLevel)
         {
-            if (ConsummateLevelAndStandardNeliDictionary.ContainsKey(ConsummateLevel))
+            if (ConsummateLevelAndStandardNeiliDictionary.ContainsKey(ConsummateLevel))
             {
-                return ConsummateLevelAndStandardNeliDictionary[ConsummateLevel];
+                return ConsummateLevelAndStandardNeiliDictionary[ConsummateLevel];
             }
             else
             {
@@ -169,11 +169,11 @@ namespace NeiliRuanSuoDing_Backend
                 if (GetBoolSetting("IsNeiliMultiple"))
                 {
                     int AllocatedNeili = DomainManager.Taiwu.GetTaiwu().GetNeiliAllocation().GetTotal();
-                    int CurrNeli = DomainManager.Taiwu.GetTaiwu().GetCurrNeili();
+                    int CurrNeili = DomainManager.Taiwu.GetTaiwu().GetCurrNeili();
                     int ConsummateLevel = DomainManager.Taiwu.GetTaiwu().GetConsummateLevel();
                     // Allocated internal energy plus current internal energy is the amount
                     // compared with the standard.
-                    double Multiple = GetMultiple(AllocatedNeili + CurrNeli, ConsummateLevel);
+                    double Multiple = GetMultiple(AllocatedNeili + CurrNeili, ConsummateLevel);
                     // Caps the scaled gain at short.MaxValue before the cast back to short.
                     if (__result.Item1 * Multiple > 32767)
                     {
