@@ -22,10 +22,10 @@ namespace NeiliRuanSuoDing_Backend
         public override void OnModSettingUpdate()
         {
             // Clear first, because Dictionary.Add throws on a key that is already present.
-            NeiliRuanSuoDing_Backend.MultipleStateAndMultipleDictionary.Clear();
+            MultipleStateAndMultipleDictionary.Clear();
             foreach (MultipleState key in Enum.GetValues(typeof(MultipleState)))
             {
-                NeiliRuanSuoDing_Backend.MultipleStateAndMultipleDictionary.Add(key, GetMultipleSetting(key));
+                MultipleStateAndMultipleDictionary.Add(key, GetMultipleSetting(key));
             }
         }
 
@@ -104,8 +104,7 @@ namespace NeiliRuanSuoDing_Backend
             String field = MultipleStateAndSettingStringDictionary[state];
             double intSetting = GetIntSetting(field);
             // Settings are percentages: 150 gives a factor of 1.5.
-            double multiple = intSetting / 100;
-            return multiple;
+            return intSetting / 100;
         }
 
         public static double GetMultiple(int TotalNeili, int ConsummateLevel)
@@ -175,9 +174,9 @@ namespace NeiliRuanSuoDing_Backend
                     // compared with the standard.
                     double Multiple = GetMultiple(AllocatedNeili + CurrNeili, ConsummateLevel);
                     // Caps the scaled gain at short.MaxValue before the cast back to short.
-                    if (__result.Item1 * Multiple > 32767)
+                    if (__result.Item1 * Multiple > short.MaxValue)
                     {
-                        __result.Item1 = 32767;
+                        __result.Item1 = short.MaxValue;
                     }
                     else
                     {
