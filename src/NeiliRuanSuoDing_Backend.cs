@@ -126,8 +126,8 @@ namespace NeiliRuanSuoDing_Backend
         {
             int StandardNeili = GetStandardNeili(ConsummateLevel);
             // Levels come in pairs sharing one standard, so +2 reaches the next band. At level 4
-            // that is 2188 and then 4096 (level 6); from level 17 up both are 33572, so Full only
-            // covers TotalNeili equal to that value.
+            // that is 2188 and then 4096 (level 6); from level 18 up both are 33572, so Full is
+            // empty there.
             int NextStandardNeili = GetStandardNeili(ConsummateLevel + 2);
             // Integer division: at level 2, half of 924 is 462, so 462 or less is Less.
             if (TotalNeili <= StandardNeili / 2)
